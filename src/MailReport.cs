@@ -39,6 +39,7 @@ namespace MailReport_lib
             client.EnableSsl = SSLEnable;
 
             message = new MailMessage(from, to);
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             message.BodyEncoding = Encoding.GetEncoding("iso-2022-jp");
             message.Subject = "Program State Report";
         }
