@@ -60,17 +60,17 @@ namespace MailReport_lib
         {
             DateTime start = Process.GetCurrentProcess().StartTime;
             DateTime now = DateTime.Now;
-            TimeSpan sub = now - start;
+            TimeSpan elapsed = now - start;
 
-            string s1 =
+            string startLine =
             "Start Date " + start.Month + "/" + start.Day + "/" + start.Year +
             " " + start.Hour + ":" + start.Minute;
-            string s2 =
-            "Elapsed Time " + sub.Days + "Days " + sub.Hours + "h " +
-            sub.Minutes + "m ";
+            string elapsedLine =
+            "Elapsed Time " + elapsed.Days + "Days " + elapsed.Hours + "h " +
+            elapsed.Minutes + "m ";
 
             message.Body = "Your program finished correctly" +
-                   "\n\n---Program Information---\n" + s1 + "\n" + s2;
+                   "\n\n---Program Information---\n" + startLine + "\n" + elapsedLine;
         }
 
         void SendError(object sender, UnhandledExceptionEventArgs e)
